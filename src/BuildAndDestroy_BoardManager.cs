@@ -656,7 +656,7 @@ public class BuildAndDestroy_BoardManager : MonoBehaviour
 			int tempCurrentLevelIndex = currentLevelIndex;
 			if(playLevelsLinearly)
 			{
-				tempCurrentLevelIndex++;
+				tempCurrentLevelIndex = (tempCurrentLevelIndex + 1) % MonoBehaviourSingleton<BuildAndDestroy_GameManager>.Instance.gameData.levelData.levelStrings.Length;
 			}
 			else
 			{

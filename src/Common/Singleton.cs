@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class Singleton<T> : MonoBehaviourSingleton<T> where T : MonoBehaviour {
+}
