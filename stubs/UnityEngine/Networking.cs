@@ -29,7 +29,6 @@ namespace UnityEngine.Networking {
 	}
 
 	public class UnityWebRequest : IDisposable {
-		static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds( 10 ) };
 		string url;
 		WWWForm form;
 		public bool isNetworkError;
@@ -43,6 +42,8 @@ namespace UnityEngine.Networking {
 
 		public AsyncOperation Send() {
 			try {
+				// A client a request, so it takes the proxy setting as it is now
+				using ( HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds( 10 ) } )
 				using ( HttpResponseMessage response = client.PostAsync( url, new FormUrlEncodedContent( form.fields ) ).GetAwaiter().GetResult() ) {
 					downloadHandler.text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
 					isHttpError = !response.IsSuccessStatusCode;

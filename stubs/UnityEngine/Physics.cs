@@ -17,23 +17,26 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public bool isKinematic;
 		public bool useGravity = true;
+		bool kinematic;
+
+		// A body made kinematic stops, so it starts at rest when it is released again
+		public bool isKinematic
+		{
+			get => kinematic;
+			set { kinematic = value; if (value) velocity = Vector3.zero; }
+		}
 	}
 
 	public struct RaycastHit
 	{
-		public Vector3 point;
-		public Vector3 normal;
+		public Vector3 point, normal;
 		public float distance;
 		public Collider collider;
 		public Transform transform => collider == null ? null : collider.transform;
 	}
 
-	public class Collision
-	{
-		public GameObject gameObject;
-	}
+	public class Collision { public GameObject gameObject; }
 
 	public static class Physics
 	{
@@ -51,7 +54,7 @@ namespace UnityEngine
 		const float Eps = 0.001f, Shrink = 0.0004f, BigHalf = 1.5f, Far = 1e6f;
 		static Shape[] s = new Shape[256];
 		static int[] mark = new int[256];
-		static int n, stamp, builtFrame = -1;
+		static int n, stamp, builtFrame = -1, builtCount;
 		static bool built;
 		static int gx0, gy0, gz0, gx1, gy1, gz1;
 		static readonly Dictionary<long, List<int>> grid = new Dictionary<long, List<int>>();
@@ -87,9 +90,7 @@ namespace UnityEngine
 			n = 0;
 			foreach (var c in cols) {
 				ref Shape e = ref s[n];
-				Transform t = c.transform;
-				Quaternion q = t.rotation;
-				Vector3 sc = t.lossyScale;
+				Transform t = c.transform; Quaternion q = t.rotation; Vector3 sc = t.lossyScale;
 				e.col = c; e.go = c.gameObject; e.c = t.position; e.sphere = c is SphereCollider; e.next = -1;
 				bodyOf.TryGetValue(e.go, out e.rb);
 				e.ax = q * Vector3.right; e.ay = q * Vector3.up; e.az = q * Vector3.forward;
@@ -99,13 +100,10 @@ namespace UnityEngine
 				Vector3 x = Ext(ref e);
 				e.big = x.x > BigHalf || x.y > BigHalf || x.z > BigHalf || !(Math.Abs(e.c.x) + Math.Abs(e.c.y) + Math.Abs(e.c.z) < Far);
 				if (e.big) bigs.Add(n);
-				else {
-					e.x0 = e.y0 = e.z0 = 0; e.x1 = e.y1 = e.z1 = -1;
-					Register(n);
-				}
+				else { e.x0 = e.y0 = e.z0 = 0; e.x1 = e.y1 = e.z1 = -1; Register(n); }
 				n++;
 			}
-			built = true; builtFrame = Time.frameCount;
+			built = true; builtFrame = Time.frameCount; builtCount = Host.components.Count;
 		}
 
 		// Adds shape i to the cells of its current AABB that it is not yet in.
@@ -176,8 +174,7 @@ namespace UnityEngine
 					float dv = C(v, a) * dt;
 					if (dv == 0f) continue;
 					Vector3 q = W(p, a, C(p, a) + dv);
-					Rigidbody other = null;
-					bool blocked = false, hard = false;
+					Rigidbody other = null; bool blocked = false, hard = false;
 					if (me >= 0) {
 						Query(q, r);
 						foreach (int j in cand) {
@@ -208,8 +205,7 @@ namespace UnityEngine
 
 		static bool RayShape(ref Shape e, Vector3 o, Vector3 d, out float t, out Vector3 nrm)
 		{
-			t = 0f; nrm = Vector3.zero;
-			Vector3 oc = o - e.c;
+			t = 0f; nrm = Vector3.zero; Vector3 oc = o - e.c;
 			if (e.sphere) {
 				float b = Vector3.Dot(oc, d), cc = oc.sqrMagnitude - e.r * e.r;
 				if (cc < 0f) return false;
@@ -248,12 +244,10 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			hit = default;
-			if (!built || builtFrame != Time.frameCount) Build();
+			if (!built || builtFrame != Time.frameCount || builtCount != Host.components.Count) Build();
 			Vector3 o = ray.origin, d = ray.direction.normalized;
 			if (d.sqrMagnitude == 0f || !(maxDistance >= 0f)) return false;
-			float best = maxDistance;
-			int bj = -1;
-			Vector3 bn = Vector3.zero;
+			float best = maxDistance; int bj = -1; Vector3 bn = Vector3.zero;
 			foreach (int j in bigs) TryHit(j, o, d, ref best, ref bj, ref bn);
 			if (gx1 >= gx0) {
 				// Clip the ray to the grid, then walk its cells in order.
