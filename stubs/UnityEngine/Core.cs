@@ -76,7 +76,8 @@ namespace UnityEngine {
 		}
 
 		static void CopyFields( Object from, Object to, Dictionary<Object, Object> map ) {
-			for ( Type type = from.GetType(); type != typeof( Component ); type = type.BaseType ) {
+			// The engine's own state of a behaviour (woken, started) is not copied
+			for ( Type type = from.GetType(); type != typeof( Component ); type = type.BaseType == typeof( MonoBehaviour ) ? typeof( Behaviour ) : type.BaseType ) {
 				foreach ( FieldInfo field in type.GetFields( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ) ) {
 					field.SetValue( to, CopyValue( field.GetValue( from ), map ) );
 				}
