@@ -8,33 +8,25 @@ public class MusicManager : MonoBehaviourSingleton<MusicManager> {
 
 	protected override void Awake() {
 		base.Awake();
-		Source();
-	}
-
-	private AudioSource Source() {
-		if ( audioSource == null ) {
-			audioSource = gameObject.AddComponent<AudioSource>();
-		}
-		return audioSource;
+		audioSource = gameObject.AddComponent<AudioSource>();
 	}
 
 	// Loops the clip, its volume rising from 0 to 1 over fadeInTime seconds
 	public void PlayMusic( int index, float newFadeInTime ) {
 		fadeInTime = newFadeInTime;
 		fadeTimer = 0f;
-		AudioSource source = Source();
-		source.clip = audioClips[ index ];
-		source.loop = true;
-		source.volume = fadeInTime > 0f ? 0f : 1f;
-		source.Play();
+		audioSource.clip = audioClips[ index ];
+		audioSource.loop = true;
+		audioSource.volume = fadeInTime > 0f ? 0f : 1f;
+		audioSource.Play();
 	}
 
 	public void Mute( bool mute ) {
-		Source().mute = mute;
+		audioSource.mute = mute;
 	}
 
 	void Update() {
-		if ( audioSource != null && fadeTimer < fadeInTime ) {
+		if ( fadeTimer < fadeInTime ) {
 			fadeTimer += Time.deltaTime;
 			audioSource.volume = Mathf.Min( fadeTimer / fadeInTime, 1f );
 		}

@@ -5,19 +5,12 @@ public class SoundManager : MonoBehaviourSingleton<SoundManager> {
 	private AudioSource audioSource;
 
 	public bool muted {
-		get { return Source().mute; }
+		get { return audioSource.mute; }
 	}
 
 	protected override void Awake() {
 		base.Awake();
-		Source();
-	}
-
-	private AudioSource Source() {
-		if ( audioSource == null ) {
-			audioSource = gameObject.AddComponent<AudioSource>();
-		}
-		return audioSource;
+		audioSource = gameObject.AddComponent<AudioSource>();
 	}
 
 	public void SetSoundData( CommonSoundData newSoundData ) {
@@ -32,7 +25,7 @@ public class SoundManager : MonoBehaviourSingleton<SoundManager> {
 		if ( soundData != null && soundData.sfx != null ) {
 			foreach ( AudioClip clip in soundData.sfx ) {
 				if ( clip != null && clip.name == name ) {
-					Source().PlayOneShot( clip, volume );
+					audioSource.PlayOneShot( clip, volume );
 					return;
 				}
 			}
@@ -41,6 +34,6 @@ public class SoundManager : MonoBehaviourSingleton<SoundManager> {
 	}
 
 	public void Mute( bool mute ) {
-		Source().mute = mute;
+		audioSource.mute = mute;
 	}
 }

@@ -157,6 +157,9 @@ namespace UnityEngine {
 			component.gameObject = this;
 			components.Add( component );
 			Host.components.Add( component );
+			if ( component is MonoBehaviour behaviour ) {
+				Host.behaviours.Add( behaviour );
+			}
 			return component;
 		}
 
@@ -342,6 +345,7 @@ namespace UnityEngine {
 	public static class Host {
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Component> components = new List<Component>();
+		internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		static bool building;
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -359,6 +363,7 @@ namespace UnityEngine {
 			}
 			objects.Clear();
 			components.Clear();
+			behaviours.Clear();
 			coroutines.Clear();
 			building = true;
 		}
@@ -456,13 +461,9 @@ namespace UnityEngine {
 			Time.frameCount++;
 			Input.BeginFrame();
 			Physics.Simulate( Time.deltaTime );
-			List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-			foreach ( Component component in components ) {
-				if ( component is MonoBehaviour behaviour ) {
-					behaviours.Add( behaviour );
-				}
-			}
-			foreach ( MonoBehaviour behaviour in behaviours ) {
+			// Those made during the frame get their first Update next frame
+			MonoBehaviour[] frameBehaviours = behaviours.ToArray();
+			foreach ( MonoBehaviour behaviour in frameBehaviours ) {
 				if ( Live( behaviour ) && !behaviour.started ) {
 					behaviour.started = true;
 					Call( behaviour, "Start", null );
@@ -476,7 +477,7 @@ namespace UnityEngine {
 					coroutines.Remove( coroutine );
 				}
 			}
-			foreach ( MonoBehaviour behaviour in behaviours ) {
+			foreach ( MonoBehaviour behaviour in frameBehaviours ) {
 				if ( Live( behaviour ) && behaviour.started ) {
 					Call( behaviour, "LateUpdate", null );
 				}
