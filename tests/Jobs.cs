@@ -155,8 +155,12 @@ public class Jobs : Game {
 		board.gameOverUI.rewardButton.gameObject.SetActive( false );
 		board.SetNumBalls( 0 );
 		Run( "wait 0.5" );
+		// The countdown is on screen and counts down to the game-over screen
+		Assert.True( board.gameOverCounterText.isActiveAndEnabled );
 		Assert.Equal( 0.5f.ToString( "n2" ), board.gameOverCounterText.text );
-		Run( "wait 0.6" );
+		Run( "wait 0.2" );
+		Assert.Equal( 0.3f.ToString( "n2" ), board.gameOverCounterText.text );
+		Run( "wait 0.4" );
 		Assert.True( board.gameOverUI.gameObject.activeSelf && !board.inGameUI.activeSelf );
 		Assert.Contains( "[sound] game over volume 1.00", Log );
 		Assert.True( MonoBehaviourSingleton<MusicManager>.Instance.GetComponent<AudioSource>().mute );
