@@ -15,15 +15,9 @@ namespace UnityEngine {
 		public float volume = 1;
 		public bool mute;
 		public bool loop;
-		public bool isPlaying { get; private set; }
 
 		public void Play() {
-			isPlaying = clip != null;
 			Output( clip, volume );
-		}
-
-		public void Stop() {
-			isPlaying = false;
 		}
 
 		public void PlayOneShot( AudioClip oneShot, float volumeScale = 1 ) {

@@ -77,7 +77,6 @@ namespace UnityEngine {
 	}
 
 	public struct Bounds {
-		public Vector3 center;
 		public Vector3 extents;
 	}
 
@@ -85,7 +84,7 @@ namespace UnityEngine {
 		public Material material = new Material();
 
 		public Bounds bounds {
-			get { return new Bounds { center = transform.position, extents = transform.lossyScale * 0.5f }; }
+			get { return new Bounds { extents = transform.lossyScale * 0.5f }; }
 		}
 	}
 

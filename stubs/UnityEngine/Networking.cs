@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 
 namespace UnityEngine {
 	public class AsyncOperation {
-		public bool isDone = true;
 	}
 
 	public class WWWForm {
