@@ -3,10 +3,6 @@ using UnityEngine;
 public class Common_GameManager<T> : MonoBehaviourSingleton<T> where T : MonoBehaviour {
 	public Common_LoadingUI commonLoadingUI;
 
-	protected override void Awake() {
-		base.Awake();
-	}
-
 	protected virtual void Start() {
 	}
 

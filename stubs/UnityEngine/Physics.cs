@@ -60,6 +60,7 @@ namespace UnityEngine
 		static readonly Dictionary<long, List<int>> grid = new Dictionary<long, List<int>>();
 		static readonly Stack<List<int>> pool = new Stack<List<int>>();
 		static readonly List<int> bigs = new List<int>(), cand = new List<int>();
+		static List<Rigidbody> bodies = new List<Rigidbody>();
 		static readonly Dictionary<GameObject, int> shapeOf = new Dictionary<GameObject, int>(ReferenceEqualityComparer.Instance);
 		static readonly Dictionary<GameObject, Rigidbody> bodyOf = new Dictionary<GameObject, Rigidbody>(ReferenceEqualityComparer.Instance);
 		static HashSet<long> contacts = new HashSet<long>(), prevContacts = new HashSet<long>();
@@ -84,7 +85,8 @@ namespace UnityEngine
 			foreach (var l in grid.Values) { l.Clear(); pool.Push(l); }
 			grid.Clear(); bigs.Clear(); shapeOf.Clear(); bodyOf.Clear();
 			gx0 = gy0 = gz0 = int.MaxValue; gx1 = gy1 = gz1 = int.MinValue;
-			foreach (var b in Host.SceneComponents<Rigidbody>()) bodyOf.TryAdd(b.gameObject, b);
+			bodies = Host.SceneComponents<Rigidbody>();
+			foreach (var b in bodies) bodyOf.TryAdd(b.gameObject, b);
 			var cols = Host.SceneComponents<Collider>();
 			if (s.Length < cols.Count) { s = new Shape[cols.Count * 2]; mark = new int[s.Length]; }
 			n = 0;
@@ -161,7 +163,8 @@ namespace UnityEngine
 			Build();
 			(prevContacts, contacts) = (contacts, prevContacts);
 			contacts.Clear(); enters.Clear();
-			foreach (var b in Host.SceneComponents<Rigidbody>()) {
+			// The bodies that Build just found: nothing joins or leaves the scene in between
+			foreach (var b in bodies) {
 				if (b.isKinematic) continue;
 				Vector3 v = b.velocity;
 				if (b.useGravity) v.y -= 9.81f * dt;
