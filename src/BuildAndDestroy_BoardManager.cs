@@ -251,9 +251,10 @@ public class BuildAndDestroy_BoardManager : MonoBehaviour
 	{
 		Debug.LogFormat("SetBoardState({0})", newBoardState);
 
-		// Music muted on entering GameOver is unmuted on leaving it, whatever the next state is.
+		// Music muted on entering GameOver goes back to the player's mute setting on leaving it,
+		// whatever the next state is.
 		if(boardState == BoardState.GameOver)
-			MonoBehaviourSingleton<MusicManager>.Instance.Mute(false);
+			MonoBehaviourSingleton<MusicManager>.Instance.Mute(MonoBehaviourSingleton<SoundManager>.Instance.muted);
 
 		boardState = newBoardState;
 		// Every screen is hidden first so only the screen for the new state ends up shown.

@@ -217,6 +217,11 @@ public class Jobs : Game {
 		Assert.False( MonoBehaviourSingleton<SoundManager>.Instance.muted || music.mute );
 		Run( "press Back" );
 		Assert.True( board.mainMenuUI.activeSelf && !board.optionsUI.gameObject.activeSelf );
+		// Muted by the player, the music stays muted after a game over
+		Run( "press Options", "press Mute", "press Back", "press Play" );
+		board.SetNumBalls( 0 );
+		Run( "wait 1.1", "press Continue" );
+		Assert.True( In( State.InGame ) && music.mute );
 	}
 
 	[Fact]
