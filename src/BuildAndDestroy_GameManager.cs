@@ -247,6 +247,8 @@ public class BuildAndDestroy_GameManager : Common_GameManager<BuildAndDestroy_Ga
 		SetGameState( GameState.Build );
 		// Reset cube back to default yPos
 		cubeMap.ResetAllCubePositions();
+		// Painting works out cells from world positions, so the floor is turned back straight
+		boardController.rotatingFloorContainer.transform.localEulerAngles = Vector3.zero;
 	}
 
 	public bool ActiveBlocksInPlay() {

@@ -226,7 +226,11 @@ public class Jobs : Game {
 
 	[Fact]
 	public void Build() {
-		Start();
+		// From a board that starts turned, as level 3 allows
+		Start( () => gm.saveData.currentLevel = 3 );
+		while ( board.floorRotation[ board.floorRotationIndex ].x == 0 ) {
+			board.LoadNewRandomLevel();
+		}
 		Run( "press Build" );
 		Assert.True( gm.buildController.isActiveAndEnabled && !board.gameObject.activeSelf );
 		Assert.Equal( 0, ActiveCubes() );
