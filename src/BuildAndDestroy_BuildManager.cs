@@ -118,7 +118,7 @@ public class BuildAndDestroy_BuildManager : MonoBehaviour {
 					Vector3 normal = hit.normal;
 
 					// Painting cubes
-					if ( currentColorIndex > -1 ) {
+					if ( currentColorIndex > -1 && buildState == BuildState.Draw ) {
 						// Painting goes into the neighbouring cell on the side that was hit, e.g.
 						// hitting the top face of the cube at (2,0,3) fills (2,1,3).
 						Vector3 newCubePosition = oldCubePosition + normal;
@@ -163,7 +163,7 @@ public class BuildAndDestroy_BuildManager : MonoBehaviour {
 						  && z >= 0 && z < gameManager.gridDepth
 						  && y >= 0 && y < gameManager.gridHeight ) {
 							BuildAndDestroy_Block cube = gameManager.cubeMap.GetCube( x, y, z );
-							cube.SetColorIndex( currentColorIndex );
+							cube.SetColorIndex( -1 );
 						}
 					}
 				}

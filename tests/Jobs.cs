@@ -256,6 +256,10 @@ public class Jobs : Game {
 		Assert.Equal( 2, ActiveCubes() );
 		Run( "press Color", "press Palette(Clone) 6" );
 		Assert.Equal( Color.blue, gm.buildController.colorButton.GetComponent<Image>().color );
+		// Erase clears the tapped cube whatever the colour
+		Run( "press Erase" );
+		Tap( camera, Cube( 1, 1, 1 ).transform.position + new Vector3( 0, 0.5f, 0 ) );
+		Assert.Equal( 1, ActiveCubes() );
 		Run( "press Fill" );
 		Assert.All( gm.cubeMap.pppCubesArray.Cast<BuildAndDestroy_Block>(), cube => Assert.True( cube.colorIndex == 6 && cube.gameObject.activeSelf ) );
 	}
