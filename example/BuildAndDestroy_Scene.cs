@@ -95,8 +95,10 @@ public static class BuildAndDestroy_Scene {
 		board.waterSplashPrefab = waterSplash;
 		// Start angle, turn speed in degrees a second, first level allowed
 		board.floorRotation = new Vector3[] { new Vector3( 0, 0, 1 ), new Vector3( 0, 20, 2 ), new Vector3( 45, -30, 3 ) };
-		// Out of balls, the countdown shows after a fifth of a second and game over comes at one
+		// Out of balls, the countdown shows after a fifth of a second and game over comes at three,
+		// time enough for the last ball to knock a cube past the drop limit
 		board.showGameOverTime = 0.2f;
+		board.gameOverTimer = 3;
 		board.starGray = Color.gray;
 		board.starBright = Color.yellow;
 

@@ -157,10 +157,10 @@ public class Jobs : Game {
 		Run( "wait 0.5" );
 		// The countdown is on screen and counts down to the game-over screen
 		Assert.True( board.gameOverCounterText.isActiveAndEnabled );
-		Assert.Equal( 0.5f.ToString( "n2" ), board.gameOverCounterText.text );
+		Assert.Equal( 2.5f.ToString( "n2" ), board.gameOverCounterText.text );
 		Run( "wait 0.2" );
-		Assert.Equal( 0.3f.ToString( "n2" ), board.gameOverCounterText.text );
-		Run( "wait 0.4" );
+		Assert.Equal( 2.3f.ToString( "n2" ), board.gameOverCounterText.text );
+		Run( "wait 2.4" );
 		Assert.True( board.gameOverUI.gameObject.activeSelf && !board.inGameUI.activeSelf );
 		Assert.Contains( "[sound] game over volume 1.00", Log );
 		Assert.True( MonoBehaviourSingleton<MusicManager>.Instance.GetComponent<AudioSource>().mute );
@@ -172,14 +172,14 @@ public class Jobs : Game {
 		Start();
 		Run( "press Play" );
 		board.SetNumBalls( 0 );
-		Run( "wait 1.1", "press MoreBalls" );
+		Run( "wait 3.1", "press MoreBalls" );
 		Assert.True( In( State.InGame ) && board.inGameUI.activeSelf );
 		Assert.Equal( "Balls\n3", board.ballsText.text );
 		Assert.False( MonoBehaviourSingleton<MusicManager>.Instance.GetComponent<AudioSource>().mute );
 		Assert.Contains( "CommonCapsule SendEvent(Three_Balls_Added)", Log );
 		Assert.Contains( posts, post => post.StartsWith( "/buildanddestroy/analytics_moreballs.php" ) );
 		board.SetNumBalls( 0 );
-		Run( "wait 1.1", "press Continue" );
+		Run( "wait 3.1", "press Continue" );
 		Assert.True( In( State.InGame ) );
 		Assert.Equal( 3, board.numBalls );
 		// Two balls left on a cleared board, doubled, and nine for the next board
@@ -196,7 +196,7 @@ public class Jobs : Game {
 		board.currentLevelProgress = 3;
 		Run( "press Play" );
 		board.SetNumBalls( 0 );
-		Run( "wait 1.1", "press Quit" );
+		Run( "wait 3.1", "press Quit" );
 		Assert.Contains( posts, post => post.StartsWith( "/buildanddestroy/analytics_leveldata.php" ) && post.EndsWith( "&Status=0" ) );
 		Assert.Equal( 0, board.currentLevelProgress );
 		Assert.True( board.mainMenuUI.activeSelf && !board.gameOverUI.gameObject.activeSelf );
@@ -220,7 +220,7 @@ public class Jobs : Game {
 		// Muted by the player, the music stays muted after a game over
 		Run( "press Options", "press Mute", "press Back", "press Play" );
 		board.SetNumBalls( 0 );
-		Run( "wait 1.1", "press Continue" );
+		Run( "wait 3.1", "press Continue" );
 		Assert.True( In( State.InGame ) && music.mute );
 	}
 
@@ -287,7 +287,7 @@ public class Jobs : Game {
 		gm.saveData.currentLevel = 3;
 		Run( "press Play" );
 		board.SetNumBalls( 0 );
-		Run( "wait 1.1", "press Quit" );
+		Run( "wait 3.1", "press Quit" );
 		// The next run
 		Start();
 		Assert.Equal( 3, gm.GetLevel() );
@@ -303,10 +303,10 @@ public class Jobs : Game {
 		Run( "press Build" );
 		Tap( gm.buildController.buildCamera, new Vector3( -2.5f, 0, -2.5f ) );
 		Run( "press PlayBuilt", "press Play" );
+		board.SetNumBalls( 0 );
+		Run( "wait 3.1", "press MoreBalls" );
 		Shoot( Cube( 1, 0, 1 ).transform.position );
 		Shoot( new Vector3( 2.5f, 0, -2.5f ) );
-		board.SetNumBalls( 0 );
-		Run( "wait 1.1", "press MoreBalls" );
 		Assert.True( Until( () => In( State.BoardCleared ) ) );
 		Assert.Equal( new[] {
 			"/buildanddestroy/buildanddestroy_addlevel.php " + ids + "&LevelData=AREZACABARcK",
@@ -321,7 +321,7 @@ public class Jobs : Game {
 		Assert.Equal( 0, board.floorRotation[ board.floorRotationIndex ].y );
 		Run( "press Play" );
 		board.SetNumBalls( 0 );
-		Run( "wait 1.1", "press Quit", "press Play" );
+		Run( "wait 3.1", "press Quit", "press Play" );
 		Vector3 rotation = board.floorRotation[ board.floorRotationIndex ];
 		Assert.NotEqual( 0, rotation.y );
 		Run( "wait 1" );

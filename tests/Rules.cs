@@ -127,9 +127,14 @@ public class Rules : Game {
 	public void GameOverWhenBallsRunOut() {
 		Start();
 		Run( "press Play" );
+		// The last ball knocks the cube past the drop limit before the countdown ends
+		board.SetNumBalls( 1 );
+		Shoot( Cube( 3, 0, 3 ).transform.position );
+		Assert.True( Until( () => !In( State.InGame ) ) );
+		Assert.True( In( State.BoardCleared ) && Until( () => In( State.InGame ) ) );
 		board.SetNumBalls( 1 );
 		Shoot( new Vector3( 3, 0, -3 ) );
-		Run( "wait 0.9" );
+		Run( "wait 2.9" );
 		Assert.True( In( State.InGame ) );
 		Run( "wait 0.2" );
 		Assert.True( In( State.GameOver ) );
@@ -139,7 +144,7 @@ public class Rules : Game {
 			Shoot( new Vector3( 3, 0, -3 ) );
 		}
 		Assert.Equal( 0, board.numBalls );
-		Run( "wait 0.9" );
+		Run( "wait 2.9" );
 		Assert.True( In( State.InGame ) );
 		Run( "wait 0.2" );
 		Assert.True( In( State.GameOver ) );
