@@ -617,6 +617,7 @@ public class BuildAndDestroy_BoardManager : MonoBehaviour
 	{
 		Singleton<BuildAndDestroy_Anayltics>.Instance.SendLevelData(MonoBehaviourSingleton<BuildAndDestroy_GameManager>.Instance.GetLevel(), currentLevelIndex, numShotsFired, 0);
 		currentLevelProgress = 0;
+		numShotsFired = 0;
 		SetNumBalls(0);
 		GoToMainMenu();
 		LoadNewRandomLevel();

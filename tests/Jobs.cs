@@ -195,14 +195,20 @@ public class Jobs : Game {
 		Start();
 		board.currentLevelProgress = 3;
 		Run( "press Play" );
+		Shoot( new Vector3( 3, 0, -3 ) );
 		board.SetNumBalls( 0 );
 		Run( "wait 3.1", "press Quit" );
-		Assert.Contains( posts, post => post.StartsWith( "/buildanddestroy/analytics_leveldata.php" ) && post.EndsWith( "&Status=0" ) );
+		Assert.Contains( posts, post => post.StartsWith( "/buildanddestroy/analytics_leveldata.php" ) && post.EndsWith( "&NumShots=1&Status=0" ) );
 		Assert.Equal( 0, board.currentLevelProgress );
 		Assert.True( board.mainMenuUI.activeSelf && !board.gameOverUI.gameObject.activeSelf );
 		Assert.Equal( 1, board.currentLevelIndex );
 		Assert.Equal( 2, ActiveCubes() );
 		Assert.Equal( 10, board.numBalls );
+		// The next board counts its own shots
+		Run( "press Play" );
+		board.SetNumBalls( 0 );
+		Run( "wait 3.1", "press Quit" );
+		Assert.EndsWith( "&NumShots=0&Status=0", posts[ posts.Count - 1 ] );
 	}
 
 	[Fact]
