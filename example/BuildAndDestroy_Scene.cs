@@ -28,6 +28,8 @@ public static class BuildAndDestroy_Scene {
 		Common_LoadingUI loadingUI = new GameObject( "LoadingScreen" ).AddComponent<Common_LoadingUI>();
 		loadingUI.image = loadingUI.gameObject.AddComponent<Image>();
 		loadingUI.image.color = Color.black;
+		// It fades for as long as loading takes, so the menu shows only once the first level is there
+		loadingUI.fadeTime = gameManager.loadingTime;
 		gameManager.commonLoadingUI = loadingUI;
 
 		// Cameras: the in-game one looks down on the board's middle

@@ -9,8 +9,12 @@ using UnityEngine.UI;
 /// </summary>
 public static class BuildAndDestroy_Start {
 	static void Main() {
-		BuildAndDestroy_Scene.Build();
+		BuildAndDestroy_GameManager gameManager = BuildAndDestroy_Scene.Build();
 		Host.LoadScene();
+		// The loading screen covers the buttons, so input is read once it has gone
+		while ( gameManager.commonLoadingUI.gameObject.activeSelf ) {
+			Host.RunFrame();
+		}
 		string line;
 		while ( ( line = Console.ReadLine() ) != null ) {
 			if ( line.Trim().Length > 0 ) {

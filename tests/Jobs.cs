@@ -23,8 +23,8 @@ public class Jobs : Game {
 		Host.Run( 0.4f );
 		Assert.True( gm.commonLoadingUI.gameObject.activeSelf && gm.commonLoadingUI.image.color.a < 1 );
 		Assert.Equal( 0, ActiveCubes() );
-		Host.Run( 0.8f );
-		Assert.False( gm.commonLoadingUI.gameObject.activeSelf );
+		// The loading screen covers the menu until the first level is on the board
+		Assert.True( Until( () => !gm.commonLoadingUI.gameObject.activeSelf ) );
 		Assert.Equal( 8 * 16 * 8, gm.cubeMap.pppCubesArray.Cast<BuildAndDestroy_Block>().Count( cube => cube.transform.parent == gm.cubesContainer.transform ) );
 		Assert.Single( Host.SceneComponents<BoxCollider>(), box => box.tag == "Floor" && box.transform.parent == gm.cubesContainer.transform );
 		Assert.Equal( 2, gm.GetLevel() );
