@@ -3,7 +3,7 @@ using UnityEngine;
 public class BuildAndDestroy_Block : MonoBehaviour {
 	// variables
 	public int colorIndex;
-	private bool test;
+	private bool defaultPositionSet;
 	public Vector3 defaultPosition = Vector3.zero;
 	public Vector3 cubeMapPosition = Vector3.zero;
 	public bool grounded;
@@ -31,13 +31,13 @@ public class BuildAndDestroy_Block : MonoBehaviour {
 	}
 
 	private void Awake() {
-		GetRigidBody2D();
+		GetRigidbody();
 	}
 
 	/// <summary>
 	/// Cached once because SetColorIndex and Update use rb directly.
 	/// </summary>
-	private void GetRigidBody2D() {
+	private void GetRigidbody() {
 		if (rb == null) {
 			rb = GetComponent<Rigidbody>();
 		}
@@ -50,14 +50,12 @@ public class BuildAndDestroy_Block : MonoBehaviour {
 	public void SetDefaultPosition(Vector3 cubeMapPositionRef) {
 		defaultPosition = transform.localPosition;
 		cubeMapPosition = cubeMapPositionRef;
-		test = true;
+		defaultPositionSet = true;
 	}
 
 	public void ResetPosition() {
 		transform.localPosition = defaultPosition;
-		Quaternion targetRot;
-		targetRot = Quaternion.Euler(0, 0, 0);
-		transform.localRotation = targetRot;
+		transform.localRotation = Quaternion.identity;
 	}
 
 	public void Reset() {
@@ -118,8 +116,6 @@ public class BuildAndDestroy_Block : MonoBehaviour {
 	/// </summary>
 	public bool Moved() {
 		float currentDistance = Vector3.Distance (transform.localPosition, defaultPosition);
-		bool movedPosition = !transform.localPosition.Equals (defaultPosition);
-		bool movedRotation = !transform.localRotation.Equals (Quaternion.identity);
 		if (currentDistance >= 0.5f) {
 			return true;
 		}
