@@ -12,7 +12,7 @@ public class BuildAndDestroy_CubeMap {
 	private int gridHeight;
 	private int gridDepth;
 	// Queue for checking if we need to turn off a cube that is surrounded
-	public Queue<GameObject> hiddenCheckQeuue;
+	public Queue<GameObject> hiddenCheckQueue;
 	public Queue<Vector3> nearbyQueue = new Queue<Vector3>( 6 );
 	// Initialize cubemap
 	public BuildAndDestroy_CubeMap( int gridWidthRef, int gridHeightRef, int gridDepthRef ) {
@@ -30,12 +30,12 @@ public class BuildAndDestroy_CubeMap {
 			}
 		}
 		// Create hidden check queue
-		hiddenCheckQeuue = new Queue<GameObject>( gridWidth * gridHeight * gridDepth );
+		hiddenCheckQueue = new Queue<GameObject>( gridWidth * gridHeight * gridDepth );
 	}
 
 	// Adding a cube to the array
-	public void AddCube( Vector3 cubePositon, BuildAndDestroy_Block cube ) {
-		pppCubesArray[ (int)cubePositon.x, (int)cubePositon.y, (int)cubePositon.z ] = cube;
+	public void AddCube( Vector3 cubePosition, BuildAndDestroy_Block cube ) {
+		pppCubesArray[ (int)cubePosition.x, (int)cubePosition.y, (int)cubePosition.z ] = cube;
 	}
 
 	public void SetCube( int x, int y, int z, int colorIndex ) {
@@ -243,7 +243,7 @@ public class BuildAndDestroy_CubeMap {
 					if ( cube.isActiveAndEnabled ) {
 						if ( SurroundedByCubes( x, y, z ) ) {
 							// Add to queue so we don't change things we are checking here
-							hiddenCheckQeuue.Enqueue( cube.gameObject );
+							hiddenCheckQueue.Enqueue( cube.gameObject );
 						}
 					}
 				}
@@ -252,8 +252,8 @@ public class BuildAndDestroy_CubeMap {
 		}
 
 		// Turn off all cubes in the queue
-		while ( hiddenCheckQeuue.Count > 0 ) {
-			GameObject cube = hiddenCheckQeuue.Dequeue();
+		while ( hiddenCheckQueue.Count > 0 ) {
+			GameObject cube = hiddenCheckQueue.Dequeue();
 			cube.SetActive( false );
 		}
 	}
