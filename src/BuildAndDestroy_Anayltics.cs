@@ -38,9 +38,9 @@ public class BuildAndDestroy_Anayltics : Singleton<BuildAndDestroy_Anayltics> {
 	public void SendLevelData(int level, int levelIndex, int numShots, int status) {
 		BuildAndDestroy_Analytics_LevelData nextData = new BuildAndDestroy_Analytics_LevelData ();
 		// The device identifier is sent as the user ID, so all records from one device share it.
-		nextData.userID = SystemInfo.deviceUniqueIdentifier.ToString ();
-		nextData.appID = Application.identifier.ToString ();
-		nextData.appVersion = Application.version.ToString ();
+		nextData.userID = SystemInfo.deviceUniqueIdentifier;
+		nextData.appID = Application.identifier;
+		nextData.appVersion = Application.version;
 		nextData.level = level;
 		nextData.levelIndex = levelIndex;
 		nextData.numShots = numShots;
@@ -80,9 +80,9 @@ public class BuildAndDestroy_Anayltics : Singleton<BuildAndDestroy_Anayltics> {
 	// Queue Analytics MoreBalls
 	public void SendMoreBallsData(int level, int levelIndex) {
 		BuildAndDestroy_Analytics_MoreBalls nextData = new BuildAndDestroy_Analytics_MoreBalls ();
-		nextData.userID = SystemInfo.deviceUniqueIdentifier.ToString ();
-		nextData.appID = Application.identifier.ToString ();
-		nextData.appVersion = Application.version.ToString ();
+		nextData.userID = SystemInfo.deviceUniqueIdentifier;
+		nextData.appID = Application.identifier;
+		nextData.appVersion = Application.version;
 		nextData.level = level;
 		nextData.levelIndex = levelIndex;
 		moreBallsQueue.Enqueue (nextData);
