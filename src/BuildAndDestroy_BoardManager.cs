@@ -316,7 +316,7 @@ public class BuildAndDestroy_BoardManager : MonoBehaviour
 	{
 		Singleton<BuildAndDestroy_Anayltics>.Instance.SendLevelData(MonoBehaviourSingleton<BuildAndDestroy_GameManager>.Instance.GetLevel(), currentLevelIndex, numShotsFired, 1);
 		currentLevelProgress++;
-		string levelType = "Board_Cleared";
+		string levelType = BuildAndDestroy_EventConstants.boardCleared;
 		if(currentLevelProgress >= levelChangeOnProgress)
 		{
 			MonoBehaviourSingleton<BuildAndDestroy_GameManager>.Instance.IncrementLevel();
@@ -324,7 +324,7 @@ public class BuildAndDestroy_BoardManager : MonoBehaviour
 			// Leftover balls are dropped only when the whole level is finished, not after each
 			// board.
 			SetNumBalls(0); // when completing a level, you lose all your balls
-			levelType = "Level_Cleared";
+			levelType = BuildAndDestroy_EventConstants.levelCleared;
 			MonoBehaviourSingleton<SoundManager>.Instance.PlaySFX("level cleared");
 		}
 		else
@@ -333,7 +333,7 @@ public class BuildAndDestroy_BoardManager : MonoBehaviour
 		}
 		// Sent after progress may have been reset, so a completed level is reported as the new
 		// level with progress 0.
-		MonoBehaviourSingleton<CommonCapsule>.Instance.SendEvent("Level_Complete", levelType, GetLevelString());
+		MonoBehaviourSingleton<CommonCapsule>.Instance.SendEvent(BuildAndDestroy_EventConstants.levelComplete, levelType, GetLevelString());
 		numShotsFired = 0;
 	}
 
